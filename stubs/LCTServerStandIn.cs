@@ -11,7 +11,7 @@ namespace Nova.LCT.Message.Client
 {
     public class LCTServerStandIn : ILCTServerBaseProxy
     {
-        private readonly Dictionary<(string com, int sender, int port), int> _linkedPorts = new Dictionary<(string, int, int), int>();//连接的端口及其接收卡数
+        private readonly Dictionary<(string com, int sender, int port), int> _linkedPorts = new Dictionary<(string, int, int), int>();//linked ports, with the count of receiving cards on each
         private readonly Dictionary<(string, int, int, int, uint), byte> _scannerMemory = new Dictionary<(string, int, int, int, uint), byte>();
 
         public Dictionary<string, EquipmentInfo> EquipmentTable { get; } = new Dictionary<string, EquipmentInfo>();
@@ -68,13 +68,13 @@ namespace Nova.LCT.Message.Client
             Answer(() => callback(reachable));
         }
 
-        //应答在服务端自己的线程上回调
+        //answers come on the server's own thread
         private static void Answer(Action callback)
         {
             new Thread(() => callback()) { IsBackground = true }.Start();
         }
 
-        //接收卡只有在其端口已连接且索引小于该端口的接收卡数时应答
+        //a receiving card answers only when its port is linked and its index is below that port's count
         private bool IsReachable(string com, int sender, int port, int scanner)
         {
             return _linkedPorts.TryGetValue((com, sender, port), out int scannerCount) && scanner < scannerCount;
