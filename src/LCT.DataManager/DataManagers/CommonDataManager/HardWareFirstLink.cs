@@ -1,10 +1,12 @@
-using LCT.DataManager.CommonDataManager;
+using LCT.DataManager.CommonDataManager.Mode;
+using LCT.Utils.Models;
 using Nova.LCT.GigabitSystem.Common;
 using Nova.LCT.GigabitSystem.HWConfigAccessor;
+using Nova.LCT.GigabitSystem.PollingScannerRegister;
 using Nova.LCT.Message.Client;
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.Threading;
 
 namespace LCT.DataManager.CommonDataManager
 {
@@ -20,18 +22,18 @@ namespace LCT.DataManager.CommonDataManager
         /// <param name="selectedPortName"></param>
         /// <param name="senderCount"></param>
         /// <returns></returns>
-        public LCT.Utils.Models.ScanBoardPositionNew GetFirstLinkScanBdPos(ILCTServerBaseProxy serverProxy, string selectedPortName, int senderCount)
+        public ScanBoardPositionNew GetFirstLinkScanBdPos(ILCTServerBaseProxy serverProxy, string selectedPortName, int senderCount)
         {
-            LCT.Utils.Models.ScanBoardPositionNew scanBoardPosition = new Utils.Models.ScanBoardPositionNew();
+            ScanBoardPositionNew scanBoardPosition = new ScanBoardPositionNew();
 
             for (int senderIndex = 0; senderIndex < senderCount; senderIndex++)
             {
-                int PortIndex = GetSenderLink(serverProxy, selectedPortName, senderIndex);
-                if (PortIndex != -1)
+                int portIndex = GetSenderLink(serverProxy, selectedPortName, senderIndex);
+                if (portIndex != -1)
                 {
                     scanBoardPosition.SelectedPortName = selectedPortName;
                     scanBoardPosition.SenderIndex = senderIndex;
-                    scanBoardPosition.PortIndex = PortIndex; scanBoardPosition.ScanBdIndex = 0;
+                    scanBoardPosition.PortIndex = portIndex; scanBoardPosition.ScanBdIndex = 0;
                     return scanBoardPosition;
                 }
             }
@@ -43,20 +45,20 @@ namespace LCT.DataManager.CommonDataManager
         /// <param name="serverProxy"></param>
         /// <param name="selectedPortName"></param>
         /// <param name="scanBoardPositionNew"></param>
-        public bool GetFirstLinkScanBdPos(ILCTServerBaseProxy serverProxy, string selectedPortName, out LCT.Utils.Models.ScanBoardPositionNew scanBoardPositionNew)
+        public bool GetFirstLinkScanBdPos(ILCTServerBaseProxy serverProxy, string selectedPortName, out ScanBoardPositionNew scanBoardPositionNew)
         {
-            scanBoardPositionNew = new Utils.Models.ScanBoardPositionNew();
+            scanBoardPositionNew = new ScanBoardPositionNew();
             if (serverProxy == null || serverProxy.EquipmentTable == null || !serverProxy.EquipmentTable.ContainsKey(selectedPortName))
             { return false; }
             int senderCount = serverProxy.EquipmentTable[selectedPortName].EquipTypeCount;
             for (int senderIndex = 0; senderIndex < senderCount; senderIndex++)
             {
-                int PortIndex = GetSenderLink(serverProxy, selectedPortName, senderIndex);
-                if (PortIndex != -1)
+                int portIndex = GetSenderLink(serverProxy, selectedPortName, senderIndex);
+                if (portIndex != -1)
                 {
                     scanBoardPositionNew.SelectedPortName = selectedPortName;
                     scanBoardPositionNew.SenderIndex = senderIndex;
-                    scanBoardPositionNew.PortIndex = PortIndex; scanBoardPositionNew.ScanBdIndex = 0;
+                    scanBoardPositionNew.PortIndex = portIndex; scanBoardPositionNew.ScanBdIndex = 0;
                     return true;
                 }
             }
@@ -71,16 +73,16 @@ namespace LCT.DataManager.CommonDataManager
         /// <param name="selectedPortName"></param>
         /// <param name="ledDisplay"></param>
         /// <returns></returns>
-        public static Nova.LCT.GigabitSystem.PollingScannerRegister.PollingScannerRegisterAccessor.PackInfo GetAliveScan(ILCTServerBaseProxy serverProxy, string selectedPortName, ILEDDisplayInfo ledDisplay)
+        public static PollingScannerRegisterAccessor.PackInfo GetAliveScan(ILCTServerBaseProxy serverProxy, string selectedPortName, ILEDDisplayInfo ledDisplay)
         {
-            System.Threading.AutoResetEvent locker = new System.Threading.AutoResetEvent(false);
-            Nova.LCT.GigabitSystem.PollingScannerRegister.PollingScannerRegisterAccessor polling = new Nova.LCT.GigabitSystem.PollingScannerRegister.PollingScannerRegisterAccessor(serverProxy);
-            Nova.LCT.GigabitSystem.PollingScannerRegister.PollingScannerRegisterAccessor.PackInfo linkInfo = null;
+            AutoResetEvent locker = new AutoResetEvent(false);
+            PollingScannerRegisterAccessor polling = new PollingScannerRegisterAccessor(serverProxy);
+            PollingScannerRegisterAccessor.PackInfo linkInfo = null;
             if (string.IsNullOrEmpty(selectedPortName) || ledDisplay == null)
             {
                 return null;
             }
-            polling.GetFirstAliveScan(selectedPortName, ledDisplay).Then(ren => { linkInfo = ren; locker.Set(); });
+            polling.GetFirstAliveScan(selectedPortName, ledDisplay).Then(aliveScan => { linkInfo = aliveScan; locker.Set(); });
             locker.WaitOne(20000);
             return linkInfo;
         }
@@ -94,18 +96,18 @@ namespace LCT.DataManager.CommonDataManager
         /// <returns>端口索引 -1：不存在</returns>
         public int GetSenderLink(ILCTServerBaseProxy serverProxy, string selectedPortName, int sendindex)
         {
-            SenderPortLinkStatusAccessor serialReaderAccessors = new Nova.LCT.GigabitSystem.HWConfigAccessor.SenderPortLinkStatusAccessor(serverProxy);
+            SenderPortLinkStatusAccessor linkStatusAccessor = new SenderPortLinkStatusAccessor(serverProxy);
             int portIndex = -1;
-            System.Threading.AutoResetEvent LinkLock = new System.Threading.AutoResetEvent(false);
-            serialReaderAccessors.GetSenderPortLinkStateByComSenderIndex(selectedPortName, sendindex, (senderPortStatusList) =>
+            AutoResetEvent linkLock = new AutoResetEvent(false);
+            linkStatusAccessor.GetSenderPortLinkStateByComSenderIndex(selectedPortName, sendindex, (senderPortStatusList) =>
             {
                 foreach (SenderPortStatus item in senderPortStatusList)
                 {
                     portIndex = item.LinkList.IndexOf(true, 0);
-                    LinkLock.Set();
+                    linkLock.Set();
                 }
             });
-            LinkLock.WaitOne(1000);
+            linkLock.WaitOne(1000);
             return portIndex;
         }
 
@@ -120,9 +122,9 @@ namespace LCT.DataManager.CommonDataManager
         {
             try
             {
-                SenderPortLinkAccessor men = new SenderPortLinkAccessor(serverProxy);
-                List<LCT.DataManager.CommonDataManager.Mode.SenderLinkStatus> relist;
-                if (men.GetSenderPortLinkBySender(selectedPortName, sendindex, out relist))
+                SenderPortLinkAccessor accessor = new SenderPortLinkAccessor(serverProxy);
+                List<SenderLinkStatus> relist;
+                if (accessor.GetSenderPortLinkBySender(selectedPortName, sendindex, out relist))
                 {
                     if (relist == null || relist.Count < 1) { return null; }
                     if (relist.Count > 0) { return relist[0].LinkList; }
