@@ -12,10 +12,10 @@ namespace LCT.DataManager.CommonDataManager
     public class SenderPortLinkAccessor
     {
         private readonly ILCTServerBaseProxy _serverProxy;
-        private readonly uint SenderLinkAddress = 33554432;//发送卡连接状态寄存器起始地址(旧版需要)
+        private readonly uint SenderLinkAddress = 0x02000000;//发送卡连接状态寄存器起始地址(旧版需要)
         private readonly int LinkStateLength = 512;//读取发送卡连接状态寄存器的长度(旧版需要)
-        private readonly uint SenderLinkAddress16 = 33619968;//发送卡连接状态寄存器起始地址(16端口起)
-        private readonly int FristGroupLinkIndex = 31;//第一组连接状态索引
+        private readonly uint SenderLinkAddress16 = 0x02010000;//发送卡连接状态寄存器起始地址(16端口起)
+        private readonly int FirstGroupLinkIndex = 31;//第一组连接状态索引
         private readonly int SecondGroupLinkIndex = 159;//第二组连接状态索引
         private readonly int ThirdGroupLinkIndex = 294;//第三组连接状态索引
         private readonly int FourthGroupLinkIndex = 295;//第四组连接状态索引
@@ -120,13 +120,13 @@ namespace LCT.DataManager.CommonDataManager
                 };
                 byte[] backdata = MarsDataSend.ReceiveCommandBySender(_serverProxy, scanBoardPosition, SenderLinkAddress, "", LinkStateLength, SendTimeOut.SENDER_SIMPLYCOMMAND_TIMEOUT, SendTimeOutMulyiple.TIMEOUT_MULTIPLE_TEN);
                 if (backdata == null) { return false; }
-                List<bool> readrelist = PraceSenderLinkState(backdata);
+                List<bool> readrelist = ParseSenderLinkState(backdata);
                 if (SenderPortStatus.LinkList.Count > 16)
                 {
                     byte[] backdata1 = MarsDataSend.ReceiveCommandBySender(_serverProxy, scanBoardPosition, SenderLinkAddress16, "", (SenderPortStatus.LinkList.Count - 16) / 4 + 1);
                     if (backdata1 == null) { return false; }
                     for (int i = 0; i < backdata1.Length; i++)
-                    { readrelist.AddRange(PraseOneGroupLinkState(backdata1[i])); }
+                    { readrelist.AddRange(ParseOneGroupLinkState(backdata1[i])); }
                 }
                 for (int i = 0; readrelist != null && i < readrelist.Count; i++)
                 {
@@ -137,31 +137,27 @@ namespace LCT.DataManager.CommonDataManager
             return true;
         }
         //解析获取的连接状态
-        private List<bool> PraceSenderLinkState(byte[] redata)
+        private List<bool> ParseSenderLinkState(byte[] redata)
         {
             List<bool> relist = new List<bool>();
             if (redata != null && redata.Length == LinkStateLength)
             {
-                byte FirstGroupLink = redata[FristGroupLinkIndex];
-                byte SecondGroupLink = redata[SecondGroupLinkIndex];
-                byte ThirdGroupLink = redata[ThirdGroupLinkIndex];
-                byte FourthGroupLink = redata[FourthGroupLinkIndex];
-                relist.AddRange(PraseOneGroupLinkState(FirstGroupLink));
-                relist.AddRange(PraseOneGroupLinkState(SecondGroupLink));
-                relist.AddRange(PraseOneGroupLinkState(ThirdGroupLink));
-                relist.AddRange(PraseOneGroupLinkState(FourthGroupLink));
+                relist.AddRange(ParseOneGroupLinkState(redata[FirstGroupLinkIndex]));
+                relist.AddRange(ParseOneGroupLinkState(redata[SecondGroupLinkIndex]));
+                relist.AddRange(ParseOneGroupLinkState(redata[ThirdGroupLinkIndex]));
+                relist.AddRange(ParseOneGroupLinkState(redata[FourthGroupLinkIndex]));
             }
             return relist;
         }
 
         //解析一组地址的连接状态
-        private List<bool> PraseOneGroupLinkState(byte onelink)
+        private List<bool> ParseOneGroupLinkState(byte onelink)
         {
             List<bool> relist = new List<bool>();
-            int linkindex = (int)onelink & 0xf;
+            int linkFlags = onelink & 0xf;
             for (int i = 0; i < 4; i++)
             {
-                if (((linkindex >> i) & 1) == 1)
+                if (((linkFlags >> i) & 1) == 1)
                 {
                     relist.Add(true);
                 }
