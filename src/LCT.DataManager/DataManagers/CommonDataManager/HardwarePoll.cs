@@ -1,4 +1,5 @@
 using LCT.DataManager.TGDataManager;
+using LCT.Utils.Models;
 using Nova.LCT.GigabitSystem.PollingScannerRegister;
 using Nova.LCT.GigabitSystem.Common;
 using System.Threading;
@@ -18,10 +19,10 @@ namespace LCT.DataManager.CommonDataManager
         /// <param name="serverProxy">服务端</param>
         /// <param name="scanBoardPosition">扫描板位置</param>
         /// <param name="timeout">轮询超时时间(扫描板总数越多，该时间应尽可能长)</param>
-        /// <param name="Internal">每次发送命令后的延时(一般为15ms)</param>
-        /// <param name="excutCount">发送次数(一般为5次)</param>
+        /// <param name="interval">每次发送命令后的延时(一般为15ms)</param>
+        /// <param name="executeCount">发送次数(一般为5次)</param>
         /// <returns>扫描板未被占用为true，扫描板被占用为false</returns>
-        public static bool CheckScannerIsFree(ILCTServerBaseProxy serverProxy, LCT.Utils.Models.ScanBoardPositionNew scanBoardPosition, int timeout, int Internal, int excutCount)
+        public static bool CheckScannerIsFree(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanBoardPosition, int timeout, int interval, int executeCount)
         {
             AutoResetEvent pollAutoResetEvent = new AutoResetEvent(false);
             CheckResult pollResult = CheckResult.Success;
@@ -33,7 +34,7 @@ namespace LCT.DataManager.CommonDataManager
                 Port = (byte)scanBoardPosition.PortIndex,
                 Scanner = (ushort)scanBoardPosition.ScanBdIndex
             };
-            new PollingScannerRegisterAccessor(serverProxy).ExcuteCheck(serverProxy, packInfo, Internal, excutCount).Then(result =>
+            new PollingScannerRegisterAccessor(serverProxy).ExcuteCheck(serverProxy, packInfo, interval, executeCount).Then(result =>
             {
                 pollResult = result;
                 pollAutoResetEvent.Set();
@@ -46,7 +47,7 @@ namespace LCT.DataManager.CommonDataManager
 
             if (!pollAutoResetEvent.WaitOne(timeout) || pollResult != CheckResult.Success || !string.IsNullOrEmpty(exMessage))
             {
-                SystemLogCtrl.Error($"HardwarePoll >> CheckScannerIsFree >> 轮训详情：{scanBoardPosition.SelectedPortName}-{scanBoardPosition.SenderIndex}-{scanBoardPosition.PortIndex}-{scanBoardPosition.ScanBdIndex}-{timeout}-{Internal}-{excutCount}");
+                SystemLogCtrl.Error($"HardwarePoll >> CheckScannerIsFree >> 轮训详情：{scanBoardPosition.SelectedPortName}-{scanBoardPosition.SenderIndex}-{scanBoardPosition.PortIndex}-{scanBoardPosition.ScanBdIndex}-{timeout}-{interval}-{executeCount}");
                 if (pollResult == CheckResult.Success)
                 {
                     SystemLogCtrl.Error($"HardwarePoll >> CheckScannerIsFree >> 轮训超时！ ");
