@@ -1,4 +1,5 @@
 using LCT.DataManager.TGDataManager;
+using LCT.Utils.Models;
 using Nova.LCT.Message.Client;
 
 namespace Nova.LCT.GigabitSystem.UI
@@ -34,9 +35,9 @@ namespace Nova.LCT.GigabitSystem.UI
     public class DataMappingDotSrceen
     {
         private readonly ILCTServerBaseProxy _serverProxy;
-        private readonly global::LCT.Utils.Models.ScanBoardPositionNew _scanBoardPositionNew;
+        private readonly ScanBoardPositionNew _scanBoardPositionNew;
 
-        public DataMappingDotSrceen(ILCTServerBaseProxy serverProxy, global::LCT.Utils.Models.ScanBoardPositionNew scanPosNew)
+        public DataMappingDotSrceen(ILCTServerBaseProxy serverProxy, ScanBoardPositionNew scanPosNew)
         {
             _serverProxy = serverProxy;
             _scanBoardPositionNew = scanPosNew;
@@ -73,11 +74,11 @@ namespace Nova.LCT.GigabitSystem.UI
 
             if (isOpen)
             {
-                sendData[1] = (byte)(10000000 | mapSrceenColor);
+                sendData[1] = (byte)(0b10000000 | mapSrceenColor);
             }
             else
             {
-                sendData[1] = (byte)(11000000 | mapSrceenColor);
+                sendData[1] = (byte)(0b11000000 | mapSrceenColor);
             }
             return sendData;
         }
