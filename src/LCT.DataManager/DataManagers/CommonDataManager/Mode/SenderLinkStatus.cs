@@ -20,7 +20,6 @@ namespace LCT.DataManager.CommonDataManager.Mode
             {
                 sender.LinkList.Add(this.LinkList[i]);
             }
-            sender.Com = this.Com;
             return true;
         }
 
